@@ -67,6 +67,7 @@ namespace UnityEngine {
 
             objects.RemoveAll(doomed.Contains);
             routines.RemoveAll(entry => doomed.Contains(entry.owner.gameObject));
+            started.RemoveWhere(behaviour => doomed.Contains(behaviour.gameObject));
             doomed.Clear();
             if (sceneToLoad != null) {
                 string name = sceneToLoad;
