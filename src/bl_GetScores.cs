@@ -22,7 +22,7 @@ public class bl_GetScores : MonoBehaviour {
         // Every branch sets success to false, so the request runs once at most.
         while (success == true)
         {
-            WWW www = new WWW(RegisterPHP_Url, mForm);
+            using WWW www = new WWW(RegisterPHP_Url, mForm);
             yield return www;
 
             Debug.Log(www.text ?? "");

@@ -22,7 +22,7 @@ public class bl_PostScore : MonoBehaviour {
         // Each branch ends the loop after one request.
         while (success == true)
         {
-            WWW www = new WWW(RegisterPHP_Url, mForm);
+            using WWW www = new WWW(RegisterPHP_Url, mForm);
             yield return www;
 
             Debug.Log(www.text ?? "");

@@ -30,7 +30,7 @@ namespace UnityEngine {
 
     // Posts the form when made and waits for the reply, so a coroutine that yields it goes on at
     // its next step. HttpClient follows the http_proxy setting.
-    public class WWW : CustomYieldInstruction {
+    public class WWW : CustomYieldInstruction, IDisposable {
         public string text { get; } = "";
 
         public WWW(string url, WWWForm form) {
@@ -43,6 +43,9 @@ namespace UnityEngine {
         }
 
         public override bool keepWaiting => false;
+
+        // The client is closed once the reply is read, so nothing is left to release.
+        public void Dispose() { }
     }
 }
 
