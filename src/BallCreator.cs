@@ -47,8 +47,8 @@ public class BallCreator: MonoBehaviour
 
             // The integer Range excludes its upper bound, so the last prefab in lBalls is never
             // picked here.
-            int integ = Random.Range(0, lBalls.Count - 1);
-            lBallsInLevel.Add(Instantiate(lBalls[integ], new Vector3(Random.Range(-35, 25), Random.Range(5, 15), Random.Range(65, 105)), lBalls[integ].transform.rotation));
+            int prefabIndex = Random.Range(0, lBalls.Count - 1);
+            lBallsInLevel.Add(Instantiate(lBalls[prefabIndex], new Vector3(Random.Range(-35, 25), Random.Range(5, 15), Random.Range(65, 105)), lBalls[prefabIndex].transform.rotation));
 
             // Values 97..99 pass, about 3 in 100, adding an extra ball from lBalls[4] nearer the
             // player; lBalls must hold at least five entries.

@@ -43,8 +43,8 @@ public class Shooter: MonoBehaviour
             shotLast = Time.time;
 
             // As in BallCreator, the last prefab in lBullets can never be picked.
-            int integ = Random.Range(0, lBullets.Count-1);
-            GameObject newBullet = Instantiate(lBullets[integ], new Vector3(-5, 5, -5), transform.rotation);
+            int prefabIndex = Random.Range(0, lBullets.Count-1);
+            GameObject newBullet = Instantiate(lBullets[prefabIndex], new Vector3(-5, 5, -5), transform.rotation);
             // Bullets go into the ball list, so level-up blasts push them too and they count as
             // experience when they leave the field.
             BallCreator.instance.lBallsInLevel.Add(newBullet.gameObject);

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 
 public class bl_GetScores : MonoBehaviour {
 
-	private string RegisterPHP_Url = "http://scores.example/Games/LD46/bl_GetScores.php";
+	private string GetScoresPHP_Url = "http://scores.example/Games/LD46/bl_GetScores.php";
 
     public void getScores()
     {
@@ -22,7 +22,7 @@ public class bl_GetScores : MonoBehaviour {
         // Every branch sets success to false, so the request runs once at most.
         while (success == true)
         {
-            using WWW www = new WWW(RegisterPHP_Url, mForm);
+            using WWW www = new WWW(GetScoresPHP_Url, mForm);
             yield return www;
 
             Debug.Log(www.text ?? "");
