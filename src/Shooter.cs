@@ -47,7 +47,7 @@ public class Shooter: MonoBehaviour
             GameObject newBullet = Instantiate(lBullets[prefabIndex], new Vector3(-5, 5, -5), transform.rotation);
             // Bullets go into the ball list, so level-up blasts push them too and they count as
             // experience when they leave the field.
-            BallCreator.instance.lBallsInLevel.Add(newBullet.gameObject);
+            BallCreator.instance.lBallsInLevel.Add(newBullet);
 
             // A click at screen centre gives x = 0; the edges give ±1500.
             float x = (Input.mousePosition.x - Screen.width / 2f) / Screen.width * 3000;

@@ -31,10 +31,9 @@ public class bl_GetScores : MonoBehaviour {
             if (www.text.Contains("Done"))
             {
                 success = false;
-                List<Score> lScoresTemp = new List<Score>();
                 // A "Done" reply must carry the JSON score list on its second line; with fewer
                 // lines the indexer throws.
-                lScoresTemp = JsonConvert.DeserializeObject<List<Score>>(www.text.Split('\n')[1]);
+                List<Score> lScoresTemp = JsonConvert.DeserializeObject<List<Score>>(www.text.Split('\n')[1]);
                 this.GetComponent<GUIManager>().highscoresReceived(lScoresTemp);
             }
             else if (www.text.Contains("Error"))

@@ -41,7 +41,6 @@ namespace UnityEngine {
         internal List<Component> components = new List<Component>();
 
         public bool activeSelf { get; private set; } = true;
-        public GameObject gameObject => this;
 
         // A prefab is made with inScene false: it is kept out of the scene and gets no messages.
         public GameObject(string name, bool inScene = true) {
